@@ -11,7 +11,7 @@ namespace MiniLD58
 		public Hole( LDState state, Vector2 position )
 			: base( state, position, new Vector2( 3, 3 ) )
 		{
-			// Decided once at creation; clearing the room later does not change an existing hole.
+			// Active at once in a cleared room; Level activates it when the room is cleared later.
 			Activated = State.Level.ClearedRooms.Contains( state.Room );
 		}
 

@@ -71,8 +71,8 @@ namespace MiniLD58
 
         public Vector2 GetUnocupiedCellInRectangle(RectangleF rectangle, Random random)
         {
-            var unoccupied = this.GetIndexesOfCellsOverlappingRectangle(rectangle);
-            // If the rectangle covers no grid cell, the list is empty and indexing it throws.
+            var unoccupied = this.GetIndexesOfCellsOverlappingRectangle(rectangle).Where(t => !this.Cells[t]).ToList();
+            // If the rectangle covers no free grid cell, the list is empty and indexing it throws.
             return this.GetCellForIndex(unoccupied[random.Next(unoccupied.Count)]);
         }
 
