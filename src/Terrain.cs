@@ -155,7 +155,7 @@ namespace MiniLD58
                     if (movingRight)
                     {
                         collisionDirections.Add(CollisionDirection.Right);
-                        newLocation.Position = new Vector2(cellBounds.Left - newLocation.Size.X, newLocation.Position.Y); ;
+                        newLocation.Position = new Vector2(cellBounds.Left - newLocation.Size.X, newLocation.Position.Y);
                     }
                     else
                     {
@@ -178,7 +178,7 @@ namespace MiniLD58
                     if (movingDown)
                     {
                         collisionDirections.Add(CollisionDirection.Down);
-                        newLocation.Position = new Vector2(newLocation.Position.X, cellBounds.Top - newLocation.Size.Y); ;
+                        newLocation.Position = new Vector2(newLocation.Position.X, cellBounds.Top - newLocation.Size.Y);
                     }
                     else
                     {
