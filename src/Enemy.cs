@@ -170,7 +170,7 @@ namespace MiniLD58
 			bool actingUp = moveUp && !moveDown;
 			bool actingDown = moveDown && !moveUp;
 
-			float playerSpeed = 7.0f;
+			float enemySpeed = 7.0f;
 			float xMove = actingLeft ? -1.0f : actingRight ? 1.0f : 0.0f;
 			float yMove = actingUp ? -1.0f : actingDown ? 1.0f : 0.0f;
 
@@ -179,7 +179,7 @@ namespace MiniLD58
 			// non-zero, so this stays 1.
 			float moveMultiply = movingBothWays ? 0.7071067812f : 1.0f;
 
-			Velocity = new Vector2( xMove * playerSpeed * moveMultiply, yMove * playerSpeed * moveMultiply );
+			Velocity = new Vector2( xMove * enemySpeed * moveMultiply, yMove * enemySpeed * moveMultiply );
 
 			if ( xMove != 0.0f || yMove != 0.0f )
 			{
