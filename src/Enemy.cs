@@ -255,8 +255,7 @@ namespace MiniLD58
 					Pickup pickup = new Pickup( State, Position, Pickup.PickupType.Bullet );
 					// Centres the pickup on the enemy, which needs the pickup's size and so is
 					// done after construction.
-					Vector2 pickupPosition = new Vector2( Position.X + Size.X / 2 - pickup.Size.X / 2, Position.Y + Size.Y / 2 - pickup.Size.Y / 2 );
-					pickup.Position = pickupPosition;
+					pickup.Position = new Vector2( Position.X + Size.X / 2 - pickup.Size.X / 2, Position.Y + Size.Y / 2 - pickup.Size.Y / 2 );
 				}
 			}
 		}
